@@ -1,0 +1,7 @@
+namespace WarframeClock
+{
+	public interface IOverlayItemViewModel
+	{
+		void Refresh();
+	}
+}

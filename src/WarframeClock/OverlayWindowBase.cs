@@ -1,0 +1,135 @@
+using System;
+using System.Diagnostics;
+using System.Windows;
+using System.Windows.Interop;
+
+namespace WarframeClock
+{
+    public class OverlayWindowBase : Window
+    {
+        // SWP_NOSIZE | SWP_NOMOVE | SWP_NOREDRAW | SWP_NOACTIVATE | SWP_NOOWNERZORDER | SWP_NOSENDCHANGING
+        private const uint ZOrderOnlyFlags = 0x061B;
+
+        private IntPtr _windowHandle;
+        private bool _xTopmost;
+
+        private IntPtr _targetWindowHandle;
+        private Native.Rect _parentBounds;
+
+        public OverlayWindowBase()
+        {
+            _xTopmost = false;
+        }
+
+        protected override void OnSourceInitialized(EventArgs e)
+        {
+            base.OnSourceInitialized(e);
+            _windowHandle = new WindowInteropHelper(this).EnsureHandle();
+
+            var extendedStyle = Native.GetWindowLong(_windowHandle, Native.GWL_EXSTYLE);
+            Native.SetWindowLong(_windowHandle, Native.GWL_EXSTYLE, extendedStyle | Native.WS_EX_NOACTIVATE);
+        }
+
+        protected bool AdjustOverlay()
+        {
+            if (!GetTargetWindow(out var bounds))
+            {
+                if (IsVisible)
+                {
+                    Trace.WriteLine("OverlayWindowBase: Hide overlay; target window disappeared");
+                    Hide();
+                }
+                return false;
+            }
+
+            var frontBlockingWindow = Native.GetForegroundWindow();
+            if (frontBlockingWindow != IntPtr.Zero)
+            {
+                if (!IsVisible || (frontBlockingWindow == _targetWindowHandle) != _xTopmost)
+                {
+                    if (frontBlockingWindow == _targetWindowHandle)
+                    {
+                        Trace.WriteLine("OverlayWindowBase: Overlay is now top-most");
+                        _xTopmost = true;
+                        Native.SetWindowPos(_windowHandle, (IntPtr)Native.HWND_TOPMOST, 0, 0, 0, 0, ZOrderOnlyFlags);
+                    }
+                    else
+                    {
+                        Trace.WriteLine($"OverlayWindowBase: Overlay is now non-top-most, behind {frontBlockingWindow}");
+                        _xTopmost = false;
+                        Native.SetWindowPos(_windowHandle, frontBlockingWindow, 0, 0, 0, 0, ZOrderOnlyFlags);
+                        Native.SetWindowPos(_windowHandle, (IntPtr)Native.HWND_NOTOPMOST, 0, 0, 0, 0, ZOrderOnlyFlags);
+                    }
+                }
+            }
+
+            if (!IsVisible || _parentBounds.Left != bounds.Left || _parentBounds.Right != bounds.Right || _parentBounds.Top != bounds.Top || _parentBounds.Bottom != bounds.Bottom)
+            {
+                _parentBounds = bounds;
+
+                var l = _parentBounds.Left;
+                var t = _parentBounds.Top;
+                var w = _parentBounds.Right - _parentBounds.Left;
+                var h = _parentBounds.Bottom - _parentBounds.Top;
+
+                Trace.WriteLine($"OverlayWindowBase: Move overlay to: l={l};t={t};w={w};h={h}");
+
+                Native.SetWindowPos(_windowHandle, IntPtr.Zero, l, t, w, h, Native.SWP_NOZORDER);
+            }
+
+            if (!IsVisible)
+            {
+                Trace.WriteLine("OverlayWindowBase: Show overlay");
+                Show();
+            }
+            return true;
+        }
+
+        private bool GetTargetWindow(out Native.Rect bounds)
+        {
+            if (_targetWindowHandle == IntPtr.Zero)
+            {
+                var processes = Process.GetProcesses();
+                foreach (var process in processes)
+                {
+                    if (_targetWindowHandle == IntPtr.Zero &&
+                        (process.ProcessName == "Warframe" || process.ProcessName == "Warframe.x64"))
+                    {
+                        try
+                        {
+                            _targetWindowHandle = process.MainWindowHandle;
+
+                            if (_targetWindowHandle != IntPtr.Zero)
+                            {
+                                var message = "Found a process with name=" + process.ProcessName + "; " +
+                                    $"MainWindowHandle={_targetWindowHandle}";
+
+                                Trace.WriteLine("OverlayWindowBase: " + message);
+                            }
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    }
+
+                    process.Dispose();
+                }
+            }
+
+            if (_targetWindowHandle == IntPtr.Zero)
+            {
+                bounds = new Native.Rect();
+                return false;
+            }
+
+            if (!Native.GetWindowRect(_targetWindowHandle, out bounds))
+            {
+                Trace.WriteLine("OverlayWindowBase: GetWindowRect failed; aborting this cycle");
+                _targetWindowHandle = IntPtr.Zero;
+                return false;
+            }
+
+            return true;
+        }
+    }
+}
