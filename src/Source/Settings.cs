@@ -28,6 +28,7 @@ namespace WarframeClock
 		private static bool          _showKuvaFlood;       // Whether or not to show the Kuva Flood mission
 		private static bool          _standalone;          // Whether or not to run as a standalone window
 		private static bool          _standaloneAlwaysOnTop; // Whether or not to keep standalonewindow on the top
+		private static string        _worldStateUrl;       // Address of the game's worldState.php
 		private static readonly Configuration ExeConfiguration;
 
 		// Accessor properties
@@ -92,6 +93,12 @@ namespace WarframeClock
 			set => SetValue((_standaloneAlwaysOnTop = value).ToString());
 		}
 
+		public static string WorldStateUrl
+		{
+			get => _worldStateUrl;
+			set => SetValue(_worldStateUrl = value);
+		}
+
 		// Constructors
 
 		static Settings()
@@ -108,6 +115,7 @@ namespace WarframeClock
 			_showKuvaFlood         = bool.TryParse(appSettings.Get(nameof(ShowKuvaFlood)), out bool showKuvaFlood)       &  showKuvaFlood;
 			_standalone            = bool.TryParse(appSettings.Get(nameof(Standalone)), out bool standalone)             &  standalone;
 			_standaloneAlwaysOnTop = bool.TryParse(appSettings.Get(nameof(StandaloneAlwaysOnTop)), out bool alwaysOnTop) ?  alwaysOnTop    : true;
+			_worldStateUrl         = appSettings.Get(nameof(WorldStateUrl)) ?? "http://content.warframe.com/dynamic/worldState.php";
 		}
 
 		// Methods

@@ -20,7 +20,7 @@ namespace WarframeClock
 			using (var httpClient = new HttpClient())
 			{
 				// Start request
-				var response = await httpClient.GetAsync("http://content.warframe.com/dynamic/worldState.php");
+				var response = await httpClient.GetAsync(Settings.WorldStateUrl);
 
 				// Verify response
 				if (!response.IsSuccessStatusCode)
