@@ -80,6 +80,8 @@ namespace WarframeClock
 				Trace.Flush();
 				MessageBox.Show($"Debug log file is located at: {_debugTracePath}");
 			}
+
+			Shutdown(); // StandaloneOverlayWindow only hides when closed
 		}
 	}
 }
