@@ -48,11 +48,11 @@ namespace WarframeClock.Tests
         public void ReadsBountyResetsAndMissionNodesFromTheEeLog()
         {
             var start = DateTimeOffset.FromUnixTimeSeconds(DateTimeOffset.UtcNow.AddHours(-1).ToUnixTimeSeconds());
-            Settings.WorldStateUrl = "http://127.0.0.1:9/";
+            Settings.WorldStateUrl = "http://127.0.0.1:9/"; // no world state here
 
             WriteLog(start,
                 "syncing world state jobs in 4200",
-                "syncing world state jobs in 60", // ends an hour ago: ignored
+                "syncing world state jobs in 60", // a reset in the past: ignored
                 "EliteAlertMission at SolNode43 (Pluto)",
                 "EliteAlertMission at SolNodeUnknown (Nowhere)",
                 "KuvaMission6 at SolNode302 (Lua - Tycho)",
@@ -108,7 +108,7 @@ namespace WarframeClock.Tests
         private static void WriteLog(DateTimeOffset start, params string[] contents)
         {
             var time = start.ToString("ddd MMM dd HH:mm:ss yyyy", CultureInfo.InvariantCulture);
-            var lines = new[] { $"Current time: {time} [UTC: {time}]" }.Concat(contents).Concat(new[] { "Sys [Info]: end" })
+            var lines = new[] { $"Current time: {time} [UTC: {time}]" }.Concat(contents).Concat(new[] { "end" })
                 .Select((content, i) => $"{i}.000 Sys [Info]: {content}\r\n");
             File.WriteAllText(EeLogPath, string.Concat(lines), Encoding.ASCII);
         }
