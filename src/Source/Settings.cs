@@ -105,7 +105,7 @@ namespace WarframeClock
 		{
 			ExeConfiguration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
 			var appSettings = ConfigurationManager.AppSettings;
-			_dockToX               = Enum.TryParse(appSettings.Get(nameof(DockToX)), out AlignmentX dock)                ? dock             : AlignmentX.Left;
+			_dockToX               = Enum.TryParse(appSettings.Get(nameof(DockToX)), out AlignmentX dockX)               ? dockX            : AlignmentX.Left;
 			_dockToY               = Enum.TryParse(appSettings.Get(nameof(DockToY)), out AlignmentY dockY)               ? dockY            : AlignmentY.Bottom;
 			_marginX               = double.TryParse(appSettings.Get(nameof(MarginX)), NumberStyles.Float, CultureInfo.InvariantCulture, out double marginX)   ? marginX  : 20;
 			_marginY               = double.TryParse(appSettings.Get(nameof(MarginY)), NumberStyles.Float, CultureInfo.InvariantCulture, out double marginY)   ? marginY  : 20;

@@ -19,9 +19,9 @@ namespace WarframeClock
 		static WfcdWorldStateData()
 		{
 			var settings = new DataContractJsonSerializerSettings { UseSimpleDictionaryFormat = true };
-			var backcompatSerializer = new DataContractJsonSerializer(typeof(Dictionary<string, SolNode>), settings);
-			using (var plainStream = new MemoryStream(Properties.Resources.solNodes))
-				SolNodes = ((Dictionary<string,SolNode>)backcompatSerializer.ReadObject(plainStream));
+			var serializer = new DataContractJsonSerializer(typeof(Dictionary<string, SolNode>), settings);
+			using (var stream = new MemoryStream(Properties.Resources.solNodes))
+				SolNodes = ((Dictionary<string,SolNode>)serializer.ReadObject(stream));
 		}
 
 		/// <summary>

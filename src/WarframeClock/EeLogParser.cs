@@ -98,13 +98,13 @@ namespace WarframeClock
 
                 if (_timeOffset == null && lineContent.StartsWith("Current time: "))
                 {
-                    var match2 = new Regex(@"^Current time: .+ \[UTC: (.+)\]$", RegexOptions.Compiled).Match(lineContent);
+                    var currentTimeMatch = new Regex(@"^Current time: .+ \[UTC: (.+)\]$", RegexOptions.Compiled).Match(lineContent);
 
-                    if (match2.Success)
+                    if (currentTimeMatch.Success)
                     {
                         var formats = new[] { "ddd MMM dd HH:mm:ss yyyy", "ddd MMM  d HH:mm:ss yyyy" };
 
-                        var utcTime = DateTimeOffset.ParseExact(match2.Groups[1].Value, formats, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AllowInnerWhite);
+                        var utcTime = DateTimeOffset.ParseExact(currentTimeMatch.Groups[1].Value, formats, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AllowInnerWhite);
 
                         _timeOffset = utcTime.AddSeconds(-lineTimestamp);
                     }

@@ -15,9 +15,9 @@ namespace WarframeClock
                 var currentTimeHour = new DateTimeOffset(currentTime.Year, currentTime.Month, currentTime.Day, currentTime.Hour, 0, 0, TimeSpan.Zero);
                 var nextTimeHour = currentTimeHour.AddHours(1);
 
-                var timeUntilArbitrationUpdated = nextTimeHour - App.AppData.KuvaFloodSolNodeUpdated;
+                var timeUntilKuvaFloodUpdated = nextTimeHour - App.AppData.KuvaFloodSolNodeUpdated;
 
-                if (timeUntilArbitrationUpdated <= TimeSpan.FromHours(1))
+                if (timeUntilKuvaFloodUpdated <= TimeSpan.FromHours(1))
                 {
                     solNode = App.AppData.KuvaFloodSolNode;
                 }

@@ -11,14 +11,14 @@ namespace WarframeClock
         private const uint ZOrderOnlyFlags = 0x061B;
 
         private IntPtr _windowHandle;
-        private bool _xTopmost;
+        private bool _topmost;
 
         private IntPtr _targetWindowHandle;
-        private Native.Rect _parentBounds;
+        private Native.Rect _targetWindowBounds;
 
         public OverlayWindowBase()
         {
-            _xTopmost = false;
+            _topmost = false;
         }
 
         protected override void OnSourceInitialized(EventArgs e)
@@ -45,32 +45,32 @@ namespace WarframeClock
             var frontBlockingWindow = Native.GetForegroundWindow();
             if (frontBlockingWindow != IntPtr.Zero)
             {
-                if (!IsVisible || (frontBlockingWindow == _targetWindowHandle) != _xTopmost)
+                if (!IsVisible || (frontBlockingWindow == _targetWindowHandle) != _topmost)
                 {
                     if (frontBlockingWindow == _targetWindowHandle)
                     {
                         Trace.WriteLine("OverlayWindowBase: Overlay is now top-most");
-                        _xTopmost = true;
+                        _topmost = true;
                         Native.SetWindowPos(_windowHandle, (IntPtr)Native.HWND_TOPMOST, 0, 0, 0, 0, ZOrderOnlyFlags);
                     }
                     else
                     {
                         Trace.WriteLine($"OverlayWindowBase: Overlay is now non-top-most, behind {frontBlockingWindow}");
-                        _xTopmost = false;
+                        _topmost = false;
                         Native.SetWindowPos(_windowHandle, frontBlockingWindow, 0, 0, 0, 0, ZOrderOnlyFlags);
                         Native.SetWindowPos(_windowHandle, (IntPtr)Native.HWND_NOTOPMOST, 0, 0, 0, 0, ZOrderOnlyFlags);
                     }
                 }
             }
 
-            if (!IsVisible || _parentBounds.Left != bounds.Left || _parentBounds.Right != bounds.Right || _parentBounds.Top != bounds.Top || _parentBounds.Bottom != bounds.Bottom)
+            if (!IsVisible || _targetWindowBounds.Left != bounds.Left || _targetWindowBounds.Right != bounds.Right || _targetWindowBounds.Top != bounds.Top || _targetWindowBounds.Bottom != bounds.Bottom)
             {
-                _parentBounds = bounds;
+                _targetWindowBounds = bounds;
 
-                var l = _parentBounds.Left;
-                var t = _parentBounds.Top;
-                var w = _parentBounds.Right - _parentBounds.Left;
-                var h = _parentBounds.Bottom - _parentBounds.Top;
+                var l = _targetWindowBounds.Left;
+                var t = _targetWindowBounds.Top;
+                var w = _targetWindowBounds.Right - _targetWindowBounds.Left;
+                var h = _targetWindowBounds.Bottom - _targetWindowBounds.Top;
 
                 Trace.WriteLine($"OverlayWindowBase: Move overlay to: l={l};t={t};w={w};h={h}");
 
