@@ -21,7 +21,7 @@ namespace WarframeClock
 			var settings = new DataContractJsonSerializerSettings { UseSimpleDictionaryFormat = true };
 			var serializer = new DataContractJsonSerializer(typeof(Dictionary<string, SolNode>), settings);
 			using (var stream = new MemoryStream(Properties.Resources.solNodes))
-				SolNodes = ((Dictionary<string,SolNode>)serializer.ReadObject(stream));
+				SolNodes = (Dictionary<string, SolNode>)serializer.ReadObject(stream);
 		}
 
 		/// <summary>

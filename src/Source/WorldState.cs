@@ -30,8 +30,7 @@ namespace WarframeClock
 				var responseStream = await response.Content.ReadAsStreamAsync();
 
 				// Parse JSON
-				var worldState = (WorldState)new DataContractJsonSerializer(typeof(WorldState)).ReadObject(responseStream);
-				return worldState;
+				return (WorldState)new DataContractJsonSerializer(typeof(WorldState)).ReadObject(responseStream);
 			}
 		}
 

@@ -101,10 +101,7 @@ namespace WarframeClock
 
                             if (_targetWindowHandle != IntPtr.Zero)
                             {
-                                var message = "Found a process with name=" + process.ProcessName + "; " +
-                                    $"MainWindowHandle={_targetWindowHandle}";
-
-                                Trace.WriteLine("OverlayWindowBase: " + message);
+                                Trace.WriteLine($"OverlayWindowBase: Found a process with name={process.ProcessName}; MainWindowHandle={_targetWindowHandle}");
                             }
                         }
                         catch (Exception)
